@@ -55,6 +55,8 @@ namespace Planbilanz
     public MainWindowViewModel()
     {
       ServiceUrl = Settings.Default.ServiceUrl;
+      SpnIdentity = Settings.Default.SpnIdentity;
+      UpnIdentity = Settings.Default.UpnIdentity;
       if (string.IsNullOrEmpty(ServiceUrl))
         OnImportConnectionDataFromEco(null);
 

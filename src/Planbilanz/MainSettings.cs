@@ -1,12 +1,9 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
-
-using Utils;
-
-using BusinessObjects.AST;
 
 namespace Planbilanz
 {
@@ -80,7 +77,7 @@ namespace Planbilanz
         private void Load()
         {
             this.IsLoading = true;
-            XElement[] array = General.GetXmlServiceDescendants(this.GetXmlFilePath(), this.serviceUrl);
+            XElement[] array = General.GetXmlServiceDescendants(this.GetXmlFilePath(), this.serviceUrl).ToArray();
             for (int i = 0; i < array.Length; i++)
             {
                 XElement xElement = array[i];

@@ -1,0 +1,8 @@
+namespace Planbilanz
+{
+	using System.Windows;
+
+	public partial class App : Application
+	{
+	}
+}
