@@ -186,7 +186,10 @@ namespace Planbilanz
 
                 buchung.Validate();
                 if (buchung.ValidationErrors.Any())
+                {
+                    Exceptions.Add(new PlanbilanzException(new InvalidOperationException(string.Join(Environment.NewLine, buchung.ValidationErrors)), buchung));
                     return false;
+                }
 
                 var id = await Save(buchung);
                 return true;

@@ -81,6 +81,23 @@ namespace Planbilanz.Tests
 			Assert.Equal(1, Assert.Single(server.Buchungen).Id);
 		}
 
+		[Fact]
+		public async Task ReportsABookingThatFailsValidation()
+		{
+			Seed<PlanbuchungDto>(1, 401, 200, Year);
+			var creator = CreateCreator((mainSettings, kostenartsBilanz, mappingsManager) =>
+			{
+				mainSettings.KostenstelleSumsId = 0;
+				return new PlanbilanzCreator(channelExecutor, Year, mainSettings, kostenartsBilanz, mappingsManager);
+			});
+
+			await creator.Start(new ProgressbarModel());
+
+			var exception = Assert.IsType<PlanbilanzException>(Assert.Single(creator.Exceptions));
+			Assert.Equal(("Keine Kostenstelle angegeben.", -200m), (exception.Message, exception.Buchung.Betrag));
+			Assert.Single(server.Buchungen);
+		}
+
 		private async Task CreatesTheBilanzbuchungen<T, TOther>(Func<MainSettings, IEnumerable<KostenartListDto>, MappingsManager, BilanzCreator> create)
 			where T : PlanungsbuchungDto, new()
 			where TOther : PlanungsbuchungDto, new()
