@@ -77,24 +77,24 @@ namespace Planbilanz
         private void Load()
         {
             this.IsLoading = true;
-            XElement[] array = General.GetXmlServiceDescendants(this.GetXmlFilePath(), this.serviceUrl).ToArray();
-            for (int i = 0; i < array.Length; i++)
+            XElement[] elements = General.GetXmlServiceDescendants(this.GetXmlFilePath(), this.serviceUrl).ToArray();
+            for (int i = 0; i < elements.Length; i++)
             {
-                XElement xElement = array[i];
+                XElement xElement = elements[i];
                 string localName = xElement.Name.LocalName;
-                if (!(localName == "KostenartWithoutMappingId"))
+                if (localName != "KostenartWithoutMappingId")
                 {
                     if (localName == "KostenstelleSumsId")
                     {
-                        if (int.TryParse(xElement.Value, out var num2))
+                        if (int.TryParse(xElement.Value, out var kostenstelleId))
                         {
-                            this.KostenstelleSumsId = num2;
+                            this.KostenstelleSumsId = kostenstelleId;
                         }
                     }
                 }
-                else if (int.TryParse(xElement.Value, out var num))
+                else if (int.TryParse(xElement.Value, out var kostenartId))
                 {
-                    this.KostenartWithoutMappingId = num;
+                    this.KostenartWithoutMappingId = kostenartId;
                 }
             }
             this.IsLoading = false;
@@ -106,14 +106,14 @@ namespace Planbilanz
                 return;
             }
             string xmlFilePath = this.GetXmlFilePath();
-            XElement xElement = new XElement("settings");
-            General.KeepOtherXmlServices(xmlFilePath, this.serviceUrl, xElement);
-            XElement xElement2 = new XElement("service");
-            xElement2.SetAttributeValue("url", this.serviceUrl);
-            xElement2.Add(new XElement("KostenartWithoutMappingId", this.KostenartWithoutMappingId.ToString()));
-            xElement2.Add(new XElement("KostenstelleSumsId", this.KostenstelleSumsId.ToString()));
-            xElement.Add(xElement2);
-            xElement.Save(xmlFilePath);
+            XElement settingsElement = new XElement("settings");
+            General.KeepOtherXmlServices(xmlFilePath, this.serviceUrl, settingsElement);
+            XElement serviceElement = new XElement("service");
+            serviceElement.SetAttributeValue("url", this.serviceUrl);
+            serviceElement.Add(new XElement("KostenartWithoutMappingId", this.KostenartWithoutMappingId.ToString()));
+            serviceElement.Add(new XElement("KostenstelleSumsId", this.KostenstelleSumsId.ToString()));
+            settingsElement.Add(serviceElement);
+            settingsElement.Save(xmlFilePath);
         }
         private void OnPropertyChanged(string propertyName)
         {
