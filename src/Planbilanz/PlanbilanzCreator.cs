@@ -1,15 +1,10 @@
 namespace Planbilanz
 {
-	using System;
 	using System.Collections.Generic;
 	using System.Threading.Tasks;
 	using Planbilanz.Mappings;
 	using Eco.BusinessObjects.Business.Kostenart;
-	using Eco.BusinessObjects.Business.Kostenstelle;
-	using Eco.BusinessObjects.Common;
-	using Eco.BusinessObjects.Controlling.Bilanz.Bilanzposition;
 	using Eco.BusinessObjects.Controlling.Finanzcontrolling.Buchungen;
-	using Eco.Shared;
 
 	internal class PlanbilanzCreator : BilanzCreator<PlanbuchungDto>
 	{

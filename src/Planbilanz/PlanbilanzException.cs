@@ -1,13 +1,6 @@
 namespace Planbilanz
 {
 	using System;
-	using System.Windows;
-	using System.Windows.Automation;
-	using System.Windows.Controls;
-	using System.Windows.Controls.Primitives;
-	using System.Windows.Ink;
-	using System.Windows.Markup;
-	using System.Windows.Media.Animation;
 
 	using Eco.BusinessObjects.Controlling.Finanzcontrolling.Buchungen;
 
