@@ -114,8 +114,6 @@ namespace Planbilanz
             {
                 Exceptions.Add(ex);
             }
-
-            return;
         }
 
         private async Task<IEnumerable<T>> GetBuchungen(ProgressbarModel progressbarModel)
@@ -125,8 +123,7 @@ namespace Planbilanz
             var minDate = new DateTime(year, 1, 1);
             var maxDate = new DateTime(year + 1, 1, 1);
 
-            Serialize.Linq.Nodes.ExpressionNode node = default;
-            node = ((System.Linq.Expressions.Expression<Func<T, bool>>)(b => b is T && b.Periode >= minDate && b.Periode < maxDate)).ToExpressionNode();
+            var node = ((System.Linq.Expressions.Expression<Func<T, bool>>)(b => b is T && b.Periode >= minDate && b.Periode < maxDate)).ToExpressionNode();
 
             var buchungenResponse = await channelExecutor.SearchBuchungen(node, -1);
             var buchungen = buchungenResponse.List.OfType<T>();
@@ -191,7 +188,7 @@ namespace Planbilanz
                     return false;
                 }
 
-                var id = await Save(buchung);
+                await Save(buchung);
                 return true;
             }
             catch (Exception ex)

@@ -76,9 +76,7 @@ namespace Planbilanz
 				},
 			};
 
-			var channelFactory = new ChannelFactory<IEcoService>(binding, endpointAddress);
-
-			return channelFactory;
+			return new ChannelFactory<IEcoService>(binding, endpointAddress);
 		}
 
 		private void Execute(Action<IEcoService> action)
@@ -133,8 +131,7 @@ namespace Planbilanz
 
 		public async Task<ListDto<BuchungDto>> SearchBuchungen(ExpressionNode expressionNode, int count = -1)
 		{
-			var buchungListDto = await Task.Run(() => Execute(s => s.SearchBuchungen(expressionNode, count, false, false)));
-			return buchungListDto;
+			return await Task.Run(() => Execute(s => s.SearchBuchungen(expressionNode, count, false, false)));
 		}
 
 		public async Task DeletePlanbuchung(int buchungId, string description = "") => await Task.Run(() => Execute(s => s.DeletePlanbuchung(buchungId, description)));
