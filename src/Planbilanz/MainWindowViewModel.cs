@@ -156,7 +156,7 @@ namespace Planbilanz
     private static void GetConnectionDataFromEco(out string url, out string spnIdentity, out string upnIdentity)
     {
       var assemblyVersion = typeof(KostenartDto).Assembly.GetName().Version;
-      var preConfigFileName = $@"{Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)}\TMG_Systemhaus_GmbH\eCo.exe_StrongName_zkv2ipwujfgtsh0oeicsra5jzmorvyap\{$"{assemblyVersion.Major}.{assemblyVersion.Minor}.0.0"}\user.config";
+      var userConfigFileName = $@"{Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)}\TMG_Systemhaus_GmbH\eCo.exe_StrongName_zkv2ipwujfgtsh0oeicsra5jzmorvyap\{assemblyVersion.Major}.{assemblyVersion.Minor}.0.0\user.config";
       var eCoConfigFileName = $@"{Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles)}\eCo\Client\eCo.exe.config";
 
       string urlValue = null;
@@ -170,7 +170,7 @@ namespace Planbilanz
         upnValue = xpath("/configuration/applicationSettings/Eco.Client.Properties.Settings/setting[@name='UpnIdentity']/value/text()");
       });
 
-      ReadConfig(preConfigFileName, xpath =>
+      ReadConfig(userConfigFileName, xpath =>
       {
         var userUrlValue = xpath("/configuration/userSettings/Eco.Client.Properties.Settings/setting[@name='URL']/value/text()");
         if (userUrlValue != null) urlValue = userUrlValue;
