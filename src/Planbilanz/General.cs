@@ -20,7 +20,7 @@ namespace Planbilanz
 		}
 
 		/// <summary>
-		/// Holt alle bereits gespeicherten Nodes des spezifizierten Services (serviceUrl) aus System.config.
+		/// Holt alle bereits gespeicherten Nodes des spezifizierten Services (serviceUrl) aus der Datei filePath.
 		/// </summary>
 		/// <param name="serviceUrl">Nur Descendants von der spezifizierten serviceUrl</param>
 		public static IEnumerable<XElement> GetXmlServiceDescendants(string filePath, string serviceUrl)
