@@ -183,10 +183,7 @@ namespace Planbilanz
 
                 buchung.Validate();
                 if (buchung.ValidationErrors.Any())
-                {
-                    Exceptions.Add(new PlanbilanzException(new InvalidOperationException(string.Join(Environment.NewLine, buchung.ValidationErrors)), buchung));
-                    return false;
-                }
+                    throw new InvalidOperationException(string.Join(Environment.NewLine, buchung.ValidationErrors));
 
                 await Save(buchung);
                 return true;
